@@ -35,11 +35,12 @@ namespace DorsaVel
 
         public GameObject LoadGuiMoudle(string name)
         {
-            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Dev/Gui/" + name));
+            GameObject go = Resources.Load<GameObject>("Dev/Gui/" + name);
             if (go == null)
             {
                 return null;
             }
+            go = GameObject.Instantiate(go);
             // Instantiate appends "(Clone)" to the name; the plain module name is restored here.
             go.name = name;
             return go;

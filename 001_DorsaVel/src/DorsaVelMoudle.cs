@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Actor;
 using UnityEngine;
 
 namespace DorsaVel {
@@ -60,10 +59,9 @@ namespace DorsaVel {
 					// Duplicates get a counter suffix: a second "Btn" becomes "Btn_1", a third
 					// "Btn_2".
 					while (m_Cached.ContainsKey(name)) {
-						int num = 1;
-						if (nameRepet.TryGetValue(name, out num)) {
-							num++;
-						}
+						int num;
+						nameRepet.TryGetValue(name, out num);
+						num++;
 						_name = name + "_" + num;
 						nameRepet[name] = num;
 						name = _name;

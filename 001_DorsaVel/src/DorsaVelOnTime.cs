@@ -20,7 +20,7 @@ namespace DorsaVel {
 		public override void Update() {
 			// A value of -1 marks "not started", so Update does nothing before Init or after
 			// Destroy.
-			if (m_last_time > 0 && m_Widget != null) {
+			if (m_last_time >= 0 && m_Widget != null) {
 				var delta_time = Time.time - m_last_time;
 				if (delta_time >= m_Param) {
 					// Disabling before Call lets the handler re-enable and restart the timer

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Actor;
 using UnityEngine.UI;
 using Plugin;
 

@@ -159,7 +159,7 @@ namespace DorsaVel
                         if (image != null)
                         {
                             m_Waiting[image] = spName;
-                            if (isDynamic && !string.IsNullOrEmpty(defaultIcon)) LoadSprite(image, defaultIcon);
+                            if (isDynamic && !string.IsNullOrEmpty(defaultIcon)) m_Icons[defaultIcon].LoadSprite(image);
                         }   
                         // Dynamic assets go through the async loader; all others use the blocking
                         // one.
@@ -178,7 +178,7 @@ namespace DorsaVel
                         if (image != null)
                         {
                             m_Waiting[image] = spName;
-                            if (isDynamic && !string.IsNullOrEmpty(defaultIcon)) LoadSprite(image, defaultIcon);
+                            if (isDynamic && !string.IsNullOrEmpty(defaultIcon)) m_Icons[defaultIcon].LoadSprite(image);
                         }
                         break;
                     //已加载
@@ -232,7 +232,7 @@ namespace DorsaVel
                             if (image != null)
                             {
                                 m_Waiting[image] = spName;
-                                if (isDynamic && !string.IsNullOrEmpty(defaultIcon)) LoadSprite(image, defaultIcon);
+                                if (isDynamic && !string.IsNullOrEmpty(defaultIcon)) m_Icons[defaultIcon].LoadSprite(image);
                             }
                             if (isDynamic)
                             {

@@ -501,6 +501,8 @@ namespace Plugin {
         /// </summary>
         /// <param name="newAlert"></param>
         public void CopyToNewAlertUI (LoadingAlertUI newAlert) {
+            Init();
+            newAlert.Init();
             // The alert is carried over only while it is visible. The same handle is passed on,
             // and the new UI's button listeners read that field, so the original caller still gets
             // the answer.
