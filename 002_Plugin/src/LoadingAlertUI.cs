@@ -501,6 +501,7 @@ namespace Plugin {
         /// </summary>
         /// <param name="newAlert"></param>
         public void CopyToNewAlertUI (LoadingAlertUI newAlert) {
+            // Both are set up first, so the new UI's own Init can't hide the alert copied to it.
             Init();
             newAlert.Init();
             // The alert is carried over only while it is visible. The same handle is passed on,
