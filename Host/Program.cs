@@ -21,7 +21,7 @@ namespace Host
             Screen.SetResolution(1080, 1920, true);
             Prefabs.RegisterAll();
             if (args.Length > 0 && args[0] == "ui") return UiExample();
-            Application.persistentDataPath = args.Length > 0 ? Path.GetFullPath(args[0]) : Path.Combine(AppContext.BaseDirectory, "persistent");
+            if (args.Length > 0) Application.persistentDataPath = Path.GetFullPath(args[0]);
             return Startup();
         }
 
@@ -74,7 +74,6 @@ namespace Host
             var hits = DorsaVelManager.RaycastAll(tap);
             Console.WriteLine("under " + tap + ": " + (hits == null ? "nothing" : string.Join(", ", hits.Select(h => h.name))));
             DorsaVelManager.CallEvent(hits[0], tap);
-            HostLoop.RunFrame();
             return 0;
         }
     }

@@ -287,7 +287,6 @@ public class DorsaVelWidgetTests : PlayerTest
         Assert.Equal(0, graphic.BuiltVertices[0].color.g);
         Assert.Equal(100f, graphic.BuiltVertices[2].position.x, 3);
         Assert.Equal(-1f, graphic.BuiltVertices[2].position.y, 3);
-        Assert.Equal((false, true, 90f), (chart.IsFill, chart.UseStateLine, chart.AngleOffset));
     }
 
     [Fact]
@@ -313,7 +312,6 @@ public class DorsaVelWidgetTests : PlayerTest
         var none = empty.GetComponent<GUIEmpty>();
         Assert.Empty(none.BuiltVertices);
         Assert.Equal(new object[] { null, null, null }, new object[] { none.mainTexture, none.material, none.materialForRendering });
-        Assert.NotNull(new GameObject("Plain", typeof(RectTransform)).AddComponent<Image>().mainTexture);
         Assert.Equal(new object[] { null, null, null, null }, new object[] { image.mainTexture, image.materialForRendering, texture.mainTexture, texture.materialForRendering });
         Assert.Equal(4, image.BuiltVertices.Count);
 

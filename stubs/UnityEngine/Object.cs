@@ -159,7 +159,7 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
 
         // The stand-in keeps the local layout either way, which is all the scripts ask of it.
-        public void SetParent(Transform parent, bool worldPositionStays = true)
+        public void SetParent(Transform parent, bool worldPositionStays)
         {
             Attach(parent);
             Scene.Awaken(gameObject);
@@ -200,7 +200,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             foreach (var b in Scene.Behaviours().Where(b => !b.m_Started).ToList())
             {
-                if (!b.isActiveAndEnabled || b.m_Started) continue;
+                if (!b.isActiveAndEnabled) continue;
                 b.m_Started = true;
                 Scene.Send(b, "Start");
             }
