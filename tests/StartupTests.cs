@@ -248,12 +248,14 @@ public class StartupTests : PlayerTest, IDisposable
         int fromBytes = UtilityLoadedFromBytes();
 
         new GameObject("GameLogic").AddComponent<GameLogic>();
+        CurrentUI.ShowAlert("alert_network_error", "btn_sure");
         Frames(1);
         Assert.Equal("PatchedLoadingUI(Clone)", CurrentUI.name);
+        Assert.Equal("The network is down. Please try again.", Shown(CurrentUI)["AlertContent"]);
         Assert.Equal(fromBytes + 1, UtilityLoadedFromBytes());
         Frames(60);
         Assert.Null(CurrentUI);
-        Assert.Empty(Errors);
+        Assert.Equal(new[] { "ShowAlert: The network is down. Please try again." }, Errors);
     }
 
     [Fact]
