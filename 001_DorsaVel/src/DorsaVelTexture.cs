@@ -4,7 +4,8 @@ using UnityEngine.UI;
 namespace DorsaVel
 {
     /// <summary>
-    /// Wraps a GUITexture, so m_Widget must be assigned.
+    /// Wraps a GUITexture, or a GUICameraTexture for the root's camera snapshot, so m_Widget must
+    /// be assigned.
     /// </summary>
     public class DorsaVelTexture : DorsaVelMaskableGraphic
     {
