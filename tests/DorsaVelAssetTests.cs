@@ -56,6 +56,10 @@ public class DorsaVelAssetTests : PlayerTest
         Assert.Equal("icon_a", atlas.Get("icon_a").name);
         atlas.Clear();
         Assert.Null(atlas.Get("icon_a"));
+        // Cleared before it was ever read, too.
+        atlas = Object.Instantiate(Resources.Load<GameObject>("Dev/Icons/common")).GetComponent<DorsaVelAtlas>();
+        atlas.Clear();
+        Assert.Null(atlas.Get("icon_a"));
     }
 
     [Fact]
@@ -96,12 +100,16 @@ public class DorsaVelAssetTests : PlayerTest
         var frames = image.CachedObj.AddComponent<DorsaVelFrameSprite>();
         frames.Set(new[] { "icon_a", "icon_b" }, 0.1f);
         var shown = new List<string>();
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < 7; i++)
         {
             Frames(1, 0.06f);
             shown.Add(image.SpriteName);
         }
-        Assert.Equal(new[] { "icon_a", "icon_a", "icon_b", "icon_b", "icon_a" }, shown);
+        Assert.Equal(new[] { "icon_a", "icon_a", "icon_b", "icon_b", "icon_a", "icon_a", "icon_b" }, shown);
+        // Fewer names than the frame reached: the next frame wraps to the first.
+        frames.Set(new[] { "icon_single" }, 0.1f);
+        Frames(2, 0.06f);
+        Assert.Equal("icon_single", image.SpriteName);
     }
 
     [Fact]

@@ -59,7 +59,7 @@ namespace DorsaVel
             {
                 DorsaVelManager.Operator.LoadAsset(name, "Actor/"+name, m_CachedType, (n, obj) =>
                 {
-                    if (obj != null)
+                    if (obj != null && !m_Cached.ContainsKey(name))
                     {
                         // The cache holds an instantiated copy, and clones are made from that
                         // copy.

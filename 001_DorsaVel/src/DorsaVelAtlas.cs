@@ -47,6 +47,7 @@ namespace DorsaVel
         {
             mSprites = null;
             if (mCache != null) mCache.Clear();
+            else mCache = new Dictionary<string, Sprite>();
 
         }
     }

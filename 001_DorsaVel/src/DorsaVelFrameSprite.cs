@@ -75,7 +75,7 @@ namespace DorsaVel
             if (m_IsUpdating && Time.time > m_NextTime && m_Sprites != null && m_Sprites.Length > 0)
             {
                 // Wraps back to the first frame once the index has passed the last one.
-                if (m_SpriteIndex == m_Sprites.Length) m_SpriteIndex = 0;
+                if (m_SpriteIndex >= m_Sprites.Length) m_SpriteIndex = 0;
                 FrameSprite tmp = m_Sprites[m_SpriteIndex];
                 // A frame with no name is skipped without advancing the timer, so the next frame
                 // shows on the next Update.

@@ -92,7 +92,7 @@ namespace DorsaVel
                         return;
                     }
                     // size is the summed pixel area of every icon the config maps to this asset,
-                    // added once per successful load and subtracted in UnLoad.
+                    // added once per successful load and subtracted in UnLoad or before a reload.
                     UsingSize += size;
                     //回调
                     foreach (var item in m_Waiting)
@@ -229,6 +229,7 @@ namespace DorsaVel
                         {
                             //重新加载
                             state = LoadState.LOADING;
+                            UsingSize -= size;
                             if (image != null)
                             {
                                 m_Waiting[image] = spName;
