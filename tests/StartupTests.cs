@@ -97,7 +97,8 @@ public class StartupTests : PlayerTest, IDisposable
             Frames(1);
             bar.Add(ui.GetCurProgressNum());
         }
-        Assert.Equal(new[] { 30f, 50f, 60f }, bar);
+        // The check is reached, so the download reports show in turn.
+        Assert.Equal(new[] { 50f, 60f, 60f }, bar);
 
         // Done while the loading report is still being shown: the screen waits for it, then
         // goes half a second later.
@@ -111,6 +112,13 @@ public class StartupTests : PlayerTest, IDisposable
         Assert.Null(CurrentUI);
         LoadingUI.Show();
         Assert.NotNull(CurrentUI);
+
+        // Only a check reported: once the bar reaches it and loading is done, the screen goes.
+        LoadingUI.RefreshProgress(LoadingUI.ProgressType.Checker, 0.3f);
+        Frames(10);
+        LoadingUI.SetDone();
+        Frames(40);
+        Assert.Null(CurrentUI);
     }
 
     [Fact]

@@ -239,6 +239,7 @@ namespace Plugin {
                         checkList.Clear();
                 } else {
                     if (currentProPad >= value) {
+                        checkList.Clear();
                         SetProgressData(value);
                     } else {
                         // With only one source pending, the step is the 0.05 floor, so the bar
