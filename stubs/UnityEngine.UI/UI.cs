@@ -155,10 +155,9 @@ namespace UnityEngine.UI
 
     public class Slider : UIBehaviour
     {
-        [SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
+        [SerializeField] float m_MaxValue = 1, m_Value;
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
-        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); } }
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, 0f, m_MaxValue); } }
     }
 
     public class Button : UIBehaviour, IPointerClickHandler
