@@ -43,13 +43,13 @@ namespace DorsaVel
 
         internal override void OnToMoudleEditor()
         {
-            if (m_EffectCachedObj != null) GameObject.DestroyImmediate(m_EffectCachedObj.gameObject);
+            if (m_EffectCachedObj != null) GameObject.DestroyImmediate(m_EffectCachedObj);
         }
 
         internal override void OnToMoudleResources()
         {
             base.OnToMoudleResources();
-            if (m_EffectCachedObj != null) GameObject.DestroyImmediate(m_EffectCachedObj.gameObject);
+            if (m_EffectCachedObj != null) GameObject.DestroyImmediate(m_EffectCachedObj);
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ public class GameLogic:MonoBehaviour
 
     void ShowDark()
     {
-        m_Dark = GameObject.Instantiate(Resources.Load<GameObject>("Loading/DarkCover")) as GameObject;
+        m_Dark = GameObject.Instantiate(Resources.Load<GameObject>("Loading/DarkCover"));
     }
 
     void Awake()

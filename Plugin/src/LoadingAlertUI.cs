@@ -101,7 +101,7 @@ namespace Plugin {
                     if (iTipCount > 0) {
                         m_NoticeTexts = new string[iTipCount];
                         for (int i = 0; i < iTipCount; ++i) {
-                            m_NoticeTexts[i] = (data[i]).ToString();
+                            m_NoticeTexts[i] = data[i].ToString();
                         }
                     }
                 }
@@ -111,7 +111,7 @@ namespace Plugin {
                     if (iTipCount > 0) {
                         m_LoadingTexts = new string[iTipCount];
                         for (int i = 0; i < iTipCount; ++i) {
-                            m_LoadingTexts[i] = (data[i]).ToString();
+                            m_LoadingTexts[i] = data[i].ToString();
                         }
                     }
                 }
@@ -121,7 +121,7 @@ namespace Plugin {
                     if (iTipCount > 0) {
                         m_CheckerTexts = new string[iTipCount];
                         for (int i = 0; i < iTipCount; ++i) {
-                            m_CheckerTexts[i] = (data[i]).ToString();
+                            m_CheckerTexts[i] = data[i].ToString();
                         }
                     }
                 }
@@ -158,7 +158,7 @@ namespace Plugin {
 
         private string GetText (string key) {
             if (m_Json.Contains(key)) {
-                return (m_Json[key]).ToString();
+                return m_Json[key].ToString();
             } else {
                 Debug.LogError("GetText error!! " + key);
                 // A missing key returns the key itself, so the UI shows the raw key rather than
@@ -292,7 +292,7 @@ namespace Plugin {
             if (m_Slider != null) {
                 // The value is rounded to a whole percent and capped at 100. Math.Round rounds
                 // halves to even, so 0.125 gives 12 and 0.456 gives 46.
-                double num = Math.Min(Math.Round((double)(value * 100f)), 100d);
+                double num = Math.Min(Math.Round(value * 100f), 100d);
                 m_Slider.value = (float)num;
                 m_Pro.text = string.Format("{0}%", num);
             }

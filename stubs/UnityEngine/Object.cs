@@ -61,7 +61,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
         public Transform transform { get { return (Transform)m_Components[0]; } }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("GameObject") { }
         public GameObject(string name, params Type[] components)
