@@ -178,8 +178,8 @@ namespace DorsaVel {
 			widget.name = name;
 			ChangeParent(widget.transform, parent);
 
-			var _actor = widget.GetComponent<DorsaVelCanvas>();
-			return _actor;
+			var _canvas = widget.GetComponent<DorsaVelCanvas>();
+			return _canvas;
 		}
 
 		public static DorsaVelCanvas CreateCanvas(DorsaVelRect parent, string name) {

@@ -191,16 +191,16 @@ namespace DorsaVel {
 
 				m_CameraTexture.Material = m_CameraTextureMaterial;
 				RenderTexture rt;
-				bool retVal = false;
+				bool isNew = false;
 				// A new texture is rendered at once even when needRender is false, so it never
 				// shows empty content.
 				if (!m_RenderTextures.TryGetValue(key, out rt) || rt == null) {
-					retVal = true;
+					isNew = true;
 					rt = new RenderTexture(Mathf.RoundToInt(Screen.width * m_CameraTextureScale), Mathf.RoundToInt(Screen.height * m_CameraTextureScale), 0);
 					m_RenderTextures[key] = rt;
 				}
 
-				if (needRender | retVal) {
+				if (needRender | isNew) {
 					// Renders one frame into the texture and then restores the camera target, so
 					// normal drawing goes on.
 					Camera.targetTexture = rt;
