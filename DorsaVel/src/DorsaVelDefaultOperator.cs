@@ -28,8 +28,8 @@ namespace DorsaVel
         {
             get
             {
-                // Default font loaded from Resources under the name "simhei".
-                return GetFont("simhei");
+                // Default font loaded from Resources under DorsaVelManager.DefaultFontName.
+                return GetFont(DorsaVelManager.DefaultFontName);
             }
         }
 
